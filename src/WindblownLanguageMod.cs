@@ -3,6 +3,8 @@ using Newtonsoft.Json;
 using UnityEngine.Localization.Tables;
 using UnityEngine.Localization.Settings;
 
+[assembly: MelonInfo(typeof(WindblownLanguageLoader.WindblownLanguageMod), "WindblownLanguageLoader", "1.0.0", null)]
+
 namespace WindblownLanguageLoader
 {
     public class WindblownLanguageMod : MelonMod

@@ -1,6 +1,19 @@
 // Stand-in for MelonLoader, the mod loader that hosts the mod in the game: only the members the mod calls.
 namespace MelonLoader
 {
+    [AttributeUsage(AttributeTargets.Assembly)]
+    public class MelonInfoAttribute : Attribute
+    {
+        public MelonInfoAttribute(Type type, string name, string version, string? author)
+        {
+            SystemType = type;
+            Name = name;
+        }
+
+        public Type SystemType { get; }
+        public string Name { get; }
+    }
+
     public abstract class MelonMod
     {
         protected MelonMod()
