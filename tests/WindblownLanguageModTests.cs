@@ -83,12 +83,10 @@ namespace WindblownLanguageLoader.Tests
         public void ImportAppliesValuesByPositionNameAndKeyIdAndLeavesLangJsonAsItIs()
         {
             Fill(2);
-            var first = Tables[0].GetEntry(Tables[0].TableData[0].m_Id)!;
-            var other = Tables[1].GetEntry(Tables[1].TableData[0].m_Id)!;
             var file = new List<TableData>
             {
-                new() { TableName = "Table0", Entries = { new() { KeyID = first.KeyId, Value = "Edited" }, new() { KeyID = -1, Value = "Lost" } } },
-                new() { TableName = "Renamed", Entries = { new() { KeyID = other.KeyId, Value = "Ignored" } } },
+                new() { TableName = "Table0", Entries = { new() { KeyID = Tables[0].TableData[0].m_Id, Value = "Edited" }, new() { KeyID = -1, Value = "Lost" } } },
+                new() { TableName = "Renamed", Entries = { new() { KeyID = Tables[1].TableData[0].m_Id, Value = "Ignored" } } },
             };
             var json = JsonConvert.SerializeObject(file);
             Directory.CreateDirectory(Path.GetDirectoryName(LangPath)!);
