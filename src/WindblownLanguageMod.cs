@@ -104,7 +104,7 @@ namespace WindblownLanguageLoader
                             {
                                 Key = Entry.Key,
                                 KeyID = Entry.KeyId,
-                                Value = Entry.GetLocalizedString()
+                                Value = Entry.Value
                             });
                         }
                         else
@@ -147,7 +147,7 @@ namespace WindblownLanguageLoader
                             {
                                 Key = Entry.Key,
                                 KeyID = Entry.KeyId,
-                                Value = Entry.GetLocalizedString()
+                                Value = Entry.Value
                             });
                         }
                         else

@@ -87,7 +87,5 @@ namespace UnityEngine.Localization.Tables
             get => Data.m_Localized;
             set => Data.m_Localized = value;
         }
-
-        public string GetLocalizedString() => Value;
     }
 }
