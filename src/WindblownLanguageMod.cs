@@ -42,7 +42,7 @@ namespace WindblownLanguageLoader
                 // Check if Lang.json exists
                 if (File.Exists(Directory.GetCurrentDirectory() + "/Mods/LanguageLoader/Lang.json"))
                 {
-                    string File = System.IO.File.ReadAllText(Directory.GetCurrentDirectory() + "/Mods/LanguageLoader/Lang.json");
+                    string LangJson = File.ReadAllText(Directory.GetCurrentDirectory() + "/Mods/LanguageLoader/Lang.json");
                     if (Lang == null)
                     {
                         LoggerInstance.Error("Tables are null");
@@ -50,7 +50,7 @@ namespace WindblownLanguageLoader
                     }
                     // Null if the file holds only "null"; ForEach below would then throw.
                     // Malformed JSON throws here as well.
-                    List<TableData>? DeserializedTableCollections = JsonConvert.DeserializeObject<List<TableData>>(File);
+                    List<TableData>? DeserializedTableCollections = JsonConvert.DeserializeObject<List<TableData>>(LangJson);
                     int TableIndex = 0;
                     DeserializedTableCollections.ForEach(tableData =>
                     {
