@@ -59,10 +59,9 @@ namespace WindblownLanguageLoader
                         // it is skipped. Reordered or removed tables in Lang.json silently stop
                         // applying, and more entries than game tables throws on the index.
                         var Table = Lang[TableIndex];
-                        var TableD = DeserializedTableCollections[TableIndex];
-                        if (Table.TableCollectionName == TableD.TableName)
+                        if (Table.TableCollectionName == tableData.TableName)
                         {
-                            TableD.Entries.ForEach(entryData =>
+                            tableData.Entries.ForEach(entryData =>
                             {
                                 // Entries are looked up by KeyID; the Key string in the file is
                                 // ignored on import, and IDs with no entry in the table are
